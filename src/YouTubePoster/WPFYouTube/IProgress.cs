@@ -1,0 +1,8 @@
+namespace YouTubeV3
+{
+    public interface IProgress
+    {
+        void SetProgress(double dPercent);
+        bool GetCanceled();
+    }
+}
