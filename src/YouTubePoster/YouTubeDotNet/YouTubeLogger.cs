@@ -6,6 +6,8 @@ namespace YouTubeV3
 {
     public class YouTubeLogger
     {
+        private static readonly object _lock = new object();
+
         public static string GetLogFullPath()
         {
             string strFilename = "YouTubeLog.txt";
@@ -15,6 +17,16 @@ namespace YouTubeV3
 
         public static void Log(string strMessage)
         {
+            lock (_lock)
+            {
+                try
+                {
+                    File.AppendAllText(GetLogFullPath(), strMessage + Environment.NewLine);
+                }
+                catch (IOException)
+                {
+                }
+            }
         }
 
         public static void Log(Exception ex)
