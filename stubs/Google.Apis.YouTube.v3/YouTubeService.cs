@@ -49,6 +49,12 @@ namespace Google.Apis.YouTube.v3
         {
             m_strRestPath = "youtube/v3/" + strCollection;
             Part = strPart;
+            InitParameters();
+        }
+
+        protected override void InitParameters()
+        {
+            base.InitParameters();
             foreach (var property in GetType().GetProperties())
             {
                 foreach (RequestParameterAttribute attribute in property.GetCustomAttributes(typeof(RequestParameterAttribute), true))
