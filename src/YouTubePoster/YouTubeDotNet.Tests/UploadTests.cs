@@ -10,12 +10,12 @@ namespace YouTubeDotNet.Tests
         private double m_dPercent = -1;
         private bool m_bCanceled = false;
 
-        public void SetProgress(double dPercent)
+        void IProgress.SetProgress(double dPercent)
         {
             m_dPercent = dPercent;
         }
 
-        public bool GetCanceled()
+        bool IProgress.GetCanceled()
         {
             return m_bCanceled;
         }
