@@ -10,11 +10,11 @@ namespace YouTubeDotNet.Tests
         [Fact]
         public void JobsWriteTheirLinesToTheLogFile()
         {
-            string strRoot = "YouTubeDotNetTests\\Log" + Guid.NewGuid().ToString("N");
-            new YouTube(strRoot, "client-1", "Tests", "secret-1", "http://localhost/callback");
+            string strRoot = "Log" + Guid.NewGuid().ToString("N");
+            StandIn.NewYouTube(strRoot);
             using (StreamReader reader = new StreamReader(new FileStream(YouTubeLogger.GetLogFullPath(), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
-                Assert.Contains("YouTube; strRegRoot: " + strRoot + Environment.NewLine, reader.ReadToEnd());
+                Assert.Contains("YouTube; strRegRoot: YouTubeDotNetTests\\" + strRoot + Environment.NewLine, reader.ReadToEnd());
             }
         }
     }
