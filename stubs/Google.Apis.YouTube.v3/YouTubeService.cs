@@ -72,6 +72,20 @@ namespace Google.Apis.YouTube.v3
         public override string RestPath => m_strRestPath;
     }
 
+    // A resumable upload that inserts a resource into a collection of the API.
+    public abstract class YouTubeInsertUpload<TResource> : ResumableUpload<TResource, TResource>
+    {
+        protected YouTubeInsertUpload(IClientService service, string strCollection, TResource body, string strPart, Stream stream, string strContentType)
+            : base(service, "/upload/youtube/v3/" + strCollection, "POST", stream, strContentType)
+        {
+            Body = body;
+            Part = strPart;
+        }
+
+        [RequestParameter("part", RequestParameterType.Query)]
+        public string Part { get; private set; }
+    }
+
     public class VideosResource
     {
         private readonly IClientService _service;
@@ -86,17 +100,12 @@ namespace Google.Apis.YouTube.v3
             return new InsertMediaUpload(_service, body, strPart, stream, strContentType);
         }
 
-        public class InsertMediaUpload : ResumableUpload<Video, Video>
+        public class InsertMediaUpload : YouTubeInsertUpload<Video>
         {
             public InsertMediaUpload(IClientService service, Video body, string strPart, Stream stream, string strContentType)
-                : base(service, "/upload/youtube/v3/videos", "POST", stream, strContentType)
+                : base(service, "videos", body, strPart, stream, strContentType)
             {
-                Body = body;
-                Part = strPart;
             }
-
-            [RequestParameter("part", RequestParameterType.Query)]
-            public string Part { get; private set; }
         }
     }
 
@@ -114,17 +123,12 @@ namespace Google.Apis.YouTube.v3
             return new InsertMediaUpload(_service, body, strPart, stream, strContentType);
         }
 
-        public class InsertMediaUpload : ResumableUpload<Caption, Caption>
+        public class InsertMediaUpload : YouTubeInsertUpload<Caption>
         {
             public InsertMediaUpload(IClientService service, Caption body, string strPart, Stream stream, string strContentType)
-                : base(service, "/upload/youtube/v3/captions", "POST", stream, strContentType)
+                : base(service, "captions", body, strPart, stream, strContentType)
             {
-                Body = body;
-                Part = strPart;
             }
-
-            [RequestParameter("part", RequestParameterType.Query)]
-            public string Part { get; private set; }
 
             [RequestParameter("sync", RequestParameterType.Query)]
             public bool? Sync { get; set; }
