@@ -54,9 +54,9 @@ namespace YouTubeV3
                 Log("Helplink : " + innerException.HelpLink);
                 if(innerException is TokenResponseException)
                 {
-                    var TokenResponseException = (TokenResponseException)innerException;
+                    var tokenResponseException = (TokenResponseException)innerException;
                     Log("Exception is TokenResponseException");
-                    Log("Error: " + (TokenResponseException.Error?.ToString()));
+                    Log("Error: " + (tokenResponseException.Error?.ToString()));
                 }
             }
         }

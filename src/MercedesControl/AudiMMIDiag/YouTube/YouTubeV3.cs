@@ -37,7 +37,7 @@ namespace YouTubeV3
         private string m_strClientName = string.Empty;
         private string m_strRedirectURI = string.Empty;
         private const int _chunkSize = 5242880;
-        private const double _timeoutSeconds = 30.0;
+        private const double _timeoutMinutes = 30.0;
 
         public enum Privacy
         {
@@ -195,7 +195,7 @@ namespace YouTubeV3
             initializer.HttpClientInitializer = _UserCredential;
             _Service = new YouTubeService(initializer);
 
-            _Service.HttpClient.Timeout = TimeSpan.FromMinutes(_timeoutSeconds);
+            _Service.HttpClient.Timeout = TimeSpan.FromMinutes(_timeoutMinutes);
 
             _Credentials._AccessToken = _Token.AccessToken;
             _Credentials._AccessTokenIssueDateUtc = _Token.IssuedUtc;
@@ -281,7 +281,7 @@ namespace YouTubeV3
                 m_cancel = new CancellationTokenSource();
                 VerifyAction(() =>
                 {
-                    Task < Google.Apis.Upload.IUploadProgress > t = videosInsertRequest.UploadAsync(m_cancel.Token);
+                    Task<Google.Apis.Upload.IUploadProgress> t = videosInsertRequest.UploadAsync(m_cancel.Token);
                     t.Wait(m_cancel.Token);
                     if (t.Result != null)
                     {
