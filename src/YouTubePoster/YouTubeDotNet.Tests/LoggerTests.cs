@@ -8,7 +8,7 @@ namespace YouTubeDotNet.Tests
     public class LoggerTests
     {
         [Fact]
-        public void JobsWriteTheirLinesToTheLogFile()
+        public void LogLinesGoToTheLogFile()
         {
             string strRoot = "Log" + Guid.NewGuid().ToString("N");
             StandIn.NewYouTube(strRoot);
